@@ -279,9 +279,9 @@ namespace VideoChat
       cameraCapturingSubscription.EndInit();
 
       if (cameraCapturing)
-        SD["ServerCameraCapturing"] = true;
+        SD["/ServerCameraCapturing"] = true;
       else
-        SD["ServerCameraCapturing"] = false;
+        SD["/ServerCameraCapturing"] = false;
     }
 
     //lights off
@@ -894,9 +894,9 @@ namespace VideoChat
       }
       // Runs for every action, including unknown ones, which republish the unchanged state.
       if (cameraCapturing)
-        SD["ServerCameraCapturing"] = true;
+        SD["/ServerCameraCapturing"] = true;
       else
-        SD["ServerCameraCapturing"] = false;
+        SD["/ServerCameraCapturing"] = false;
 
       //to get the check presence running so out of hte way interaction works when here
       checkPresence();

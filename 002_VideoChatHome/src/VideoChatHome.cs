@@ -359,9 +359,9 @@ namespace VideoChatHome
             // Publishes the local capture state as soon as the dictionary opens, so the school can
             // take part in the both-capturing check.
             if (cameraCapturing)
-                SD["ClientCameraCapturing"] = true;
+                SD["/ClientCameraCapturing"] = true;
             else
-                SD["ClientCameraCapturing"] = false;
+                SD["/ClientCameraCapturing"] = false;
 
 
         }//end SD opened
@@ -952,12 +952,11 @@ namespace VideoChatHome
                     }
             }
             // This is written on every call, including an unknown action, so the school sees the
-            // current capture state. It uses "ClientCameraCapturing" with no leading slash, as in
-            // SD_Opened.
+            // current capture state under "/ClientCameraCapturing", as in SD_Opened.
             if (cameraCapturing)
-                SD["ClientCameraCapturing"] = true;
+                SD["/ClientCameraCapturing"] = true;
             else
-                SD["ClientCameraCapturing"] = false;
+                SD["/ClientCameraCapturing"] = false;
             // checkPresence runs again after the capture flag has been published, even though each
             // case already called it.
             checkPresence();
