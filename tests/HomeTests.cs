@@ -182,9 +182,12 @@ namespace VideoChat.Tests
             Run(() =>
             {
                 Home home = Start();
+                Button tools = Get<Button>(home, "toolsButton");
+                Image plus = tools.Image;
 
                 Click(home, "toolsButton");
                 Assert.True(Get<Panel>(home, "panel1").Visible);
+                Assert.NotSame(plus, tools.Image);
                 Click(home, "toolsButton");
                 Assert.False(Get<Panel>(home, "panel1").Visible);
             });
