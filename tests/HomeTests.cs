@@ -309,7 +309,7 @@ namespace VideoChat.Tests
             Run(() =>
             {
                 VideoChatSchool school = Show(new VideoChatSchool());
-                VideoChatHome.VideoChatHome home = Show(new VideoChatHome.VideoChatHome());
+                Home home = Show(new Home());
                 AnswerPrompt("tcp://localhost:TwinnedMediaSpace");
                 Click(home, "connectionButton");
 
