@@ -28,7 +28,8 @@ namespace VideoChat.Tests
         {
             Thread formsThread = new Thread(() =>
             {
-                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                WindowsFormsSynchronizationContext.AutoInstall = false;
+                SynchronizationContext.SetSynchronizationContext(new SlicedContext());
                 foreach (Action work in formsThreadWork.GetConsumingEnumerable())
                     work();
             }) { IsBackground = true };
@@ -66,7 +67,7 @@ namespace VideoChat.Tests
                     foreach (Form form in forms)
                         if (!form.IsDisposed)
                             form.Close();
-                    Application.DoEvents();
+                    Pump();
                     done.Set();
                 });
                 done.Wait();
@@ -79,7 +80,7 @@ namespace VideoChat.Tests
         {
             forms.Add(form);
             form.Show();
-            Application.DoEvents();
+            Pump();
             return form;
         }
 
@@ -108,13 +109,42 @@ namespace VideoChat.Tests
         protected static void Click(Form form, string button)
         {
             Get<Button>(form, button).PerformClick();
-            Application.DoEvents();
+            Pump();
         }
 
         protected static void Scroll(TrackBar bar, int value)
         {
             bar.Value = value;
             typeof(TrackBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, new object[] { EventArgs.Empty });
+        }
+
+        // Mono's DoEvents returns only once the queue is empty, and two forms in two-way mode on one
+        // thread keep it full of dictionary callbacks; past a pump's time slice they wait, in order,
+        // for the next pump.
+        private class SlicedContext : SynchronizationContext
+        {
+            private readonly WindowsFormsSynchronizationContext forms = new WindowsFormsSynchronizationContext();
+            public static DateTime SliceEnd = DateTime.MaxValue;
+            public static readonly Queue<Action> Waiting = new Queue<Action>();
+
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                forms.Post(delegate
+                {
+                    if (Waiting.Count > 0 || DateTime.Now > SliceEnd)
+                        Waiting.Enqueue(() => callback(state));
+                    else
+                        callback(state);
+                }, null);
+            }
+        }
+
+        protected static void Pump()
+        {
+            SlicedContext.SliceEnd = DateTime.Now.AddMilliseconds(100);
+            while (SlicedContext.Waiting.Count > 0 && DateTime.Now <= SlicedContext.SliceEnd)
+                SlicedContext.Waiting.Dequeue()();
+            Application.DoEvents();
         }
 
         // Pumps the form's messages until the condition holds or the time is up.
@@ -125,7 +155,7 @@ namespace VideoChat.Tests
             {
                 if (DateTime.Now > end)
                     return false;
-                Application.DoEvents();
+                Pump();
                 Thread.Sleep(10);
             }
             return true;

@@ -146,6 +146,22 @@ namespace VideoChat.Tests
         }
 
         [Fact]
+        public void CallerLabelShowsAgainWhenHomeAnswers()
+        {
+            Run(() =>
+            {
+                SharedDictionary school = Peer("TwinnedMediaSpace");
+                Home home = Connected();
+                Label visitor = Get<Label>(home, "visitorLabel");
+
+                school["/WaitingOnHome"] = true;
+                Assert.True(WaitFor(() => !visitor.Visible));
+                Get<RadioButton>(home, "hereRadiobutton").Checked = true;
+                Assert.True(WaitFor(() => visitor.Visible, 2000));
+            });
+        }
+
+        [Fact]
         public void CallerIDShowsInTheLabelAndOnTheLcd()
         {
             Run(() =>
@@ -173,6 +189,31 @@ namespace VideoChat.Tests
                 school["/ServerImage"] = new JPEG(new Bitmap(64, 48), 39L);
                 Assert.True(WaitFor(() => "ping!".Equals(school["/ClientPing"])));
                 Assert.Equal(64, Get<PictureBox>(home, "videoDisplay").Image.Width);
+            });
+        }
+
+        [Fact]
+        public void ReconnectAttachesEachHandlerOnce()
+        {
+            Run(() =>
+            {
+                SharedDictionary school = Peer("TwinnedMediaSpace");
+                Home home = Connected();
+                Click(home, "connectionButton");
+                AnswerPrompt(Url);
+                Click(home, "connectionButton");
+                int pings = 0;
+                Subscription ping = new Subscription { Dictionary = school, Pattern = "/ClientPing" };
+                ping.Notified += delegate { pings++; };
+                ping.EndInit();
+
+                school["/ServerImage"] = new JPEG(new Bitmap(64, 48), 39L);
+                Assert.True(WaitFor(() => pings > 0));
+                WaitFor(() => false, 500);
+                Assert.Equal(1, pings);
+                Label visitor = Get<Label>(home, "visitorLabel");
+                school["/WaitingOnHome"] = true;
+                Assert.True(WaitFor(() => !visitor.Visible) && WaitFor(() => visitor.Visible));
             });
         }
 
@@ -321,6 +362,27 @@ namespace VideoChat.Tests
                 PictureBox atSchool = Get<PictureBox>(school, "videoDisplay"), atHome = Get<PictureBox>(home, "videoDisplay");
                 Image schoolFirst = atSchool.Image, homeFirst = atHome.Image;
                 Assert.True(WaitFor(() => atSchool.Image != schoolFirst && atHome.Image != homeFirst, 1500));
+            });
+        }
+
+        [Fact]
+        public void EachEndRechecksWhenTheOtherCameraStopsAndPlays()
+        {
+            Run(() =>
+            {
+                VideoChatSchool school = Show(new VideoChatSchool());
+                Home home = Show(new Home());
+                AnswerPrompt("tcp://localhost:TwinnedMediaSpace");
+                Click(home, "connectionButton");
+                Get<RadioButton>(school, "hereRadiobutton").Checked = true;
+                Get<RadioButton>(home, "hereRadiobutton").Checked = true;
+                Label atSchool = Get<Label>(school, "recordingLabel"), atHome = Get<Label>(home, "recordingLabel");
+                Assert.True(WaitFor(() => atSchool.ForeColor == Color.Red && atHome.ForeColor == Color.Red));
+
+                Click(school, "stopButton");
+                Assert.True(WaitFor(() => atHome.ForeColor == Color.Goldenrod));
+                Click(school, "playButton");
+                Assert.True(WaitFor(() => atSchool.ForeColor == Color.Red && atHome.ForeColor == Color.Red));
             });
         }
     }

@@ -344,7 +344,7 @@ namespace VideoChat
 
     private void cameraCapturingSubscription_Notified(object sender, SubscriptionEventArgs e)
     {
-
+      checkPresence();
     }
 
 	  /// <summary>

@@ -177,6 +177,8 @@ namespace VideoChatHome
                     callTimesPlayed++;
                 }
             }
+            else
+                visitorLabel.Visible = true;
 
 
         }//end light blink
@@ -247,8 +249,7 @@ namespace VideoChatHome
                     notHereRadiobutton.Checked = true; // put it in a not here state
                     if (interfaceKit1 != null && interfaceKit1.Attached)
                         interfaceKit1.SensorChange += new IndexSensorChangeEventHandler(interfaceKit1_SensorChange);
-                    // Tick handlers are added on each connect and never removed on disconnect, so
-                    // each reconnect adds another copy of each handler.
+                    // Tick handlers are added on each connect and removed on disconnect.
                     awarenessTimer.Tick += new EventHandler(awarenessTimer_Tick);
                     awarenessTimer.Start();
                     if (SD.ConnectionType == ConnectionType.Connect)
@@ -264,11 +265,23 @@ namespace VideoChatHome
             }//end if "connect"
             else
             {
-                // Disconnecting stops all three timers. The Opened and Closed handlers stay
-                // attached to SD.
+                // Disconnecting stops all three timers and, after SD_Closed has run, detaches
+                // what Connect! and SD_Opened attached.
                 disconnectedLabel.Show();
                 connectionButton.Text = "Connect!";
                 SD.Close();
+                SD.Opened -= new EventHandler(SD_Opened);
+                SD.Closed -= new EventHandler(SD_Closed);
+                interfaceKit1.SensorChange -= new IndexSensorChangeEventHandler(interfaceKit1_SensorChange);
+                awarenessTimer.Tick -= new EventHandler(awarenessTimer_Tick);
+                schoolCallingTimer.Tick -= new EventHandler(schoolCallingTimer_Tick);
+                recordingLightTimer.Tick -= new EventHandler(recordingLightTimer_Tick);
+                imageSubscription.Notified -= new SubscriptionEventHandler(imageSubscription_Notified);
+                pingSubscription.Notified -= new SubscriptionEventHandler(pingSubscription_Notified);
+                isHereSubscription.Notified -= new SubscriptionEventHandler(isHereSubscription_Notified);
+                waitingSubscription.Notified -= new SubscriptionEventHandler(waitingSubscription_Notified);
+                callerIDSubscription.Notified -= new SubscriptionEventHandler(callerIDSubscription_Notified);
+                cameraCapturingSubscription.Notified -= new SubscriptionEventHandler(cameraCapturingSubscription_Notified);
 
                 // shut it all down
                 awarenessTimer.Stop();
@@ -482,12 +495,13 @@ namespace VideoChatHome
 
         }//end cid not
         /// <summary>
-        /// nothing is done here when the server's camera capturing state changes
+        /// re-checks the state when the server's camera capturing state changes
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void cameraCapturingSubscription_Notified(object sender, SubscriptionEventArgs e)
         {
+            checkPresence();
         }
         /// <summary>
         /// updates based on whether both are here, if not, turns off two way transmission and makes the home have blurred image
