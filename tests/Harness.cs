@@ -139,7 +139,7 @@ namespace VideoChat.Tests
             }
         }
 
-        protected static void Pump()
+        private static void Pump()
         {
             SlicedContext.SliceEnd = DateTime.Now.AddMilliseconds(100);
             while (SlicedContext.Waiting.Count > 0 && DateTime.Now <= SlicedContext.SliceEnd)
