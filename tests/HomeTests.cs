@@ -197,6 +197,7 @@ namespace VideoChat.Tests
         {
             Run(() =>
             {
+                SharedDictionary sp = Devices("InterfaceKit");
                 SharedDictionary school = Peer("TwinnedMediaSpace");
                 Home home = Connected();
                 Click(home, "connectionButton");
@@ -214,6 +215,13 @@ namespace VideoChat.Tests
                 Label visitor = Get<Label>(home, "visitorLabel");
                 school["/WaitingOnHome"] = true;
                 Assert.True(WaitFor(() => !visitor.Visible) && WaitFor(() => visitor.Visible));
+
+                for (int i = 0; i < 4; i++)
+                    sp["/InterfaceKit/Sensors/1"] = 225;
+                WaitFor(() => false, 500);
+                Assert.Equal(true, school["/ClientCameraCapturing"]);
+                sp["/InterfaceKit/Sensors/1"] = 225;
+                Assert.True(WaitFor(() => false.Equals(school["/ClientCameraCapturing"])));
             });
         }
 
@@ -362,6 +370,24 @@ namespace VideoChat.Tests
                 PictureBox atSchool = Get<PictureBox>(school, "videoDisplay"), atHome = Get<PictureBox>(home, "videoDisplay");
                 Image schoolFirst = atSchool.Image, homeFirst = atHome.Image;
                 Assert.True(WaitFor(() => atSchool.Image != schoolFirst && atHome.Image != homeFirst, 1500));
+            });
+        }
+
+        [Fact]
+        public void SchoolStartedWhileHomeIsHereKeepsHomesFlags()
+        {
+            Run(() =>
+            {
+                Home home = Show(new Home());
+                AnswerPrompt("tcp://localhost:TwinnedMediaSpace");
+                Click(home, "connectionButton");
+                Get<RadioButton>(home, "hereRadiobutton").Checked = true;
+                SharedDictionary peer = Peer("TwinnedMediaSpace");
+                Assert.True(WaitFor(() => true.Equals(peer["/ClientIsHere"])));
+
+                VideoChatSchool school = Show(new VideoChatSchool());
+                Get<RadioButton>(school, "hereRadiobutton").Checked = true;
+                Assert.True(WaitFor(() => Get<Label>(school, "recordingLabel").ForeColor == Color.Red && Get<Label>(home, "recordingLabel").ForeColor == Color.Red));
             });
         }
 

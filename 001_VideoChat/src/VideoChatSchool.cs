@@ -252,9 +252,10 @@ namespace VideoChat
       if (SD.ConnectionType == ConnectionType.Client)
       {
         isHereSubscription.Pattern = "/ClientIsHere";
-        // All presence and capture flags start false on every open, so the bool casts in
-        // checkPresence always find a value.
-        SD["/ClientIsHere"] = false;
+        // Presence and capture flags that the dictionary lacks start false, so the bool casts in
+        // checkPresence always find a value; the home's flags already there are kept.
+        if (!SD.Contains("/ClientIsHere"))
+          SD["/ClientIsHere"] = false;
         SD["/ServerIsHere"] = false;
       }
       isHereSubscription.Notified += new SubscriptionEventHandler(isHereSubscription_Notified);
@@ -272,7 +273,8 @@ namespace VideoChat
       if (SD.ConnectionType == ConnectionType.Client)
       {
         cameraCapturingSubscription.Pattern = "/ClientCameraCapturing";
-        SD["/ClientCameraCapturing"] = false;
+        if (!SD.Contains("/ClientCameraCapturing"))
+          SD["/ClientCameraCapturing"] = false;
         SD["/ServerCameraCapturing"] = false;
       }
       cameraCapturingSubscription.Notified += new SubscriptionEventHandler(cameraCapturingSubscription_Notified);
@@ -720,7 +722,7 @@ namespace VideoChat
           else if (this.visitorRFIDName.Equals("Visitor") || this.visitorRFIDName.Equals("--"))
           {
             //don't do anything - go back to pulling this way
-            checkRFID = false;
+            checkRFID = true;
           }
           else if (!this.visitorRFIDName.Equals("Visitor"))
           {
@@ -858,7 +860,9 @@ namespace VideoChat
 
           // Loaded from the current working directory. FromFile throws FileNotFoundException if it
           // is absent.
-          Image camStoppedImage = System.Drawing.Image.FromFile("stopped.jpg");
+          Image camStoppedImage;
+          using (Image stoppedFile = System.Drawing.Image.FromFile("stopped.jpg"))
+            camStoppedImage = new Bitmap(stoppedFile);
           this.RecievedImageToControl(this.actualDisplay, camStoppedImage);
 
           // The remote sees the stopped image in place of the last live frame.

@@ -807,6 +807,7 @@ namespace VideoChatHome
             // The blurred copy replaces "/ClientImage" in the shared dictionary, and the preview
             // is read back from the dictionary so it shows exactly what was sent.
             SD["/ClientImage"] = new JPEG(blurBMP, 39);
+            blurBMP.Dispose();
             if (SD.Contains("/ClientImage"))
                 RecievedImageToControl(actualDisplay, (SD["/ClientImage"] as JPEG).GetImage());
 
@@ -927,7 +928,9 @@ namespace VideoChatHome
                         // A still image replaces the live preview and is sent as the home picture,
                         // so the school sees that the camera has stopped instead of a frozen
                         // frame.
-                        Image dcline = Image.FromFile("stopped.jpg");
+                        Image dcline;
+                        using (Image stoppedFile = Image.FromFile("stopped.jpg"))
+                            dcline = new Bitmap(stoppedFile);
                         RecievedImageToControl(actualDisplay, dcline);
                         if (SD.Status == ConnectionStatus.Connected)
                         {
