@@ -721,7 +721,7 @@ namespace VideoChatHome
                 // 401..800 gives 90, and 801..1000 gives 180. A value outside that range keeps the
                 // previous angle.
                 if (e.Value >= 0 && e.Value <= 400)
-                    cameraAngle = 0;
+                    cameraAngle = CAMERA_TOWARD_POSITION;
                 else if (e.Value > 400 && e.Value <= 800)
                     cameraAngle = 90;
                 else if (e.Value > 800 && e.Value <= 1000)
@@ -912,10 +912,8 @@ namespace VideoChatHome
                         playButton.Enabled = true;
                         stopButton.Enabled = false;
 
-                        // On stop the servo turns to 180, the value of CAMERA_AWAY_POSITION; on
-                        // start it returns to 0.
                         if (servo1.Attached)
-                            servo1.Motors[0].Position = 180;
+                            servo1.Motors[0].Position = CAMERA_AWAY_POSITION;
                         else
                             System.Console.WriteLine("Servo motor NOT attached");
 
@@ -945,7 +943,7 @@ namespace VideoChatHome
                     {
                         wc.Start();
                         if (servo1.Attached)
-                            servo1.Motors[0].Position = 0;
+                            servo1.Motors[0].Position = CAMERA_TOWARD_POSITION;
                         else
                             System.Console.WriteLine("Servo motor NOT attached");
 
