@@ -916,7 +916,7 @@ namespace VideoChat
         System.Console.WriteLine("Checking RFID");
         if (SD.Contains("/TwinMediaRFIDS/" + e.Tag))
         {
-          visitorRFIDName = ((object)SD["/TwinMediaRFIDS/" + e.Tag]).ToString();
+          visitorRFIDName = SD["/TwinMediaRFIDS/" + e.Tag].ToString();
         }
         else
         {

@@ -120,7 +120,7 @@ namespace VideoChatHome
                         {
                             // Unblurred awareness frames are sent as JPEG at quality 39, the same
                             // quality used by takeSnap and the stopped image.
-                            SD["/ClientImage"] = new JPEG(wc.GetFrame(), (long)39);
+                            SD["/ClientImage"] = new JPEG(wc.GetFrame(), 39);
                             if (SD.Contains("/ClientImage"))
                                 RecievedImageToControl(actualDisplay, (SD["/ClientImage"] as JPEG).GetImage());
                         }
@@ -406,7 +406,7 @@ namespace VideoChatHome
                 if (SD.ConnectionType == ConnectionType.Connect)
                 {
                     if (cameraCapturing)
-                        SD["/ClientImage"] = new JPEG(wc.GetFrame(), (long)39);
+                        SD["/ClientImage"] = new JPEG(wc.GetFrame(), 39);
                 }
             }
 
@@ -509,7 +509,7 @@ namespace VideoChatHome
         private void checkPresence()
         {
             bool otherPresent = false;
-            if (((SD.ConnectionType).Equals(ConnectionType.Connect)))
+            if (SD.ConnectionType.Equals(ConnectionType.Connect))
             {
                 if (SD.Contains("/ServerIsHere"))
                 {
@@ -818,7 +818,7 @@ namespace VideoChatHome
         {
             // Without a servo attached the angle is kept but not applied.
             if( servo1.Attached)               
-                servo1.Motors[0].Position = (float)cameraAngle;
+                servo1.Motors[0].Position = cameraAngle;
 
 
         }//end set camera angle
@@ -933,7 +933,7 @@ namespace VideoChatHome
                         if (SD.Status == ConnectionStatus.Connected)
                         {
                             if (SD.ConnectionType == ConnectionType.Connect)
-                                SD["/ClientImage"] = new JPEG(dcline, (long)39);
+                                SD["/ClientImage"] = new JPEG(dcline, 39);
 
                         }
 
