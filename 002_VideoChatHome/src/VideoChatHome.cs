@@ -610,8 +610,7 @@ namespace VideoChatHome
             if (SD.Contains("/ServerIsHere"))
             {
                     
-                bool target = (bool)SD["/ServerIsHere"];
-                if (!target)
+                if (!(bool)SD["/ServerIsHere"])
                 {
                     label1.Enabled = false;
                     visitorLabel.Enabled = false;
@@ -683,7 +682,7 @@ namespace VideoChatHome
                 // update.
                 if (e.Value < 100) // home
                 {
-                    hereRadiobutton.Checked = true;// "toggles" here state with checkbox
+                    hereRadiobutton.Checked = true;// "toggles" here state with radio button
                 }
                 else if (e.Value >= 100) //away
                 {
@@ -926,14 +925,14 @@ namespace VideoChatHome
                         // A still image replaces the live preview and is sent as the home picture,
                         // so the school sees that the camera has stopped instead of a frozen
                         // frame.
-                        Image dcline;
+                        Image camStoppedImage;
                         using (Image stoppedFile = Image.FromFile("stopped.jpg"))
-                            dcline = new Bitmap(stoppedFile);
-                        RecievedImageToControl(actualDisplay, dcline);
+                            camStoppedImage = new Bitmap(stoppedFile);
+                        RecievedImageToControl(actualDisplay, camStoppedImage);
                         if (SD.Status == ConnectionStatus.Connected)
                         {
                             if (SD.ConnectionType == ConnectionType.Connect)
-                                SD["/ClientImage"] = new JPEG(dcline, 39);
+                                SD["/ClientImage"] = new JPEG(camStoppedImage, 39);
 
                         }
 
@@ -981,10 +980,10 @@ namespace VideoChatHome
 
         private void presenceRadioGroup_CheckedChanged(object sender, EventArgs e)
         {
-            RadioButton checkbox = (RadioButton)sender;
+            RadioButton radioButton = (RadioButton)sender;
             // Both radio buttons share this handler. The one being unchecked also raises the
             // event, and the Checked test ignores it.
-            if (checkbox.Text.Equals("Here") && checkbox.Checked)
+            if (radioButton.Text.Equals("Here") && radioButton.Checked)
             {
                 hereRadiobutton.Font = new System.Drawing.Font(hereRadiobutton.Font, FontStyle.Bold);
                 notHereRadiobutton.Font = new System.Drawing.Font(notHereRadiobutton.Font, FontStyle.Regular);
@@ -996,7 +995,7 @@ namespace VideoChatHome
                 checkPresence();
                 callerIDSubscription_Notified(null, null);
             }
-            else if (checkbox.Text.Equals("Not Here") && checkbox.Checked)
+            else if (radioButton.Text.Equals("Not Here") && radioButton.Checked)
             {
                 // Resetting the count lets the next school call ring up to three times again.
                 callTimesPlayed = 0;
@@ -1012,7 +1011,7 @@ namespace VideoChatHome
 
             }
 
-        }//end pres checkbox
+        }//end pres radio button
 
         private void blurTrackBar_Scroll(object sender, EventArgs e)
         {
