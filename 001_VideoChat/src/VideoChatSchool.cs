@@ -190,7 +190,7 @@ namespace VideoChat
     
     public void RecievedImageToControl(PictureBox icontrol, Image image)
     {
-      //Der Task, der die Funktion ausfhren soll, nicht synchron (das mache ich nur sicherheitshalber und kann im Endeffekt auch "Invoke" sein), in der GUI ausfhren
+      //Der Task, der die Funktion ausführen soll, nicht synchron (das mache ich nur sicherheitshalber und kann im Endeffekt auch "Invoke" sein), in der GUI ausführen
       if (icontrol.InvokeRequired)
       {
         SetControlImage newTask = new SetControlImage(RecievedImageToControl);
